@@ -95,15 +95,13 @@ namespace VoteRightNow {
       // write the real build number with both the build date time 
       // this should allow us to differentiate between different daily builds and 
       // tell when the latest daily build installed
+      // The result has the form "<CurrentBuildNumber>.<six characters from BuildLab>".
+      string buildnumber = GetBuildnumber() + "." + GetBuildDateTime();
       RegistryKey rkVoteNow = Registry.CurrentUser.OpenSubKey("Software", true);
       rkVoteNow.CreateSubKey("VoteNow");
       rkVoteNow.Close();
-      // VotedOn holds only the build number, while the ballot URL below also carries the
-      // six-character date-time part.
-      Registry.CurrentUser.OpenSubKey(@"Software\VoteNow", true).SetValue("VotedOn", GetBuildnumber());
+      Registry.CurrentUser.OpenSubKey(@"Software\VoteNow", true).SetValue("VotedOn", buildnumber);
 
-      // The result has the form "<CurrentBuildNumber>.<six characters from BuildLab>".
-      string buildnumber = GetBuildnumber() + "." + GetBuildDateTime();
       string lab = GetLAB();
       Process newProc;
       string selfhostvoteURL= "http://ballot.example/selfhost2/?ballot=3&lab=" + lab + "&build=" + buildnumber;

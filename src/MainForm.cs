@@ -114,7 +114,7 @@ namespace VoteRightNow {
       // Software\Microsoft\Windows NT\CurrentVersion
       // Relevant Values
       //     BuildLab              // 5.0.2766.main(universal).010730-1915
-      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion", true);
+      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
       // GetValue returns null when BuildLab is absent, so the Substring calls below would throw.
       string buildlab = (string)rkvotenow.GetValue("BuildLab");
       rkvotenow.Close();
@@ -131,7 +131,7 @@ namespace VoteRightNow {
     }
 
     private string GetLAB() {
-      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion", true);
+      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
       string buildlab = (string)rkvotenow.GetValue("BuildLab");
       // This sets the hidden form's caption to the raw BuildLab string as a side effect.
       this.Text = buildlab;
@@ -166,7 +166,7 @@ namespace VoteRightNow {
       // Software\Microsoft\Windows NT\CurrentVersion
       // Relevant Values
       //     CurrentBuildNumber              // 5.0.2766 or 2597, etc.
-      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion", true);
+      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
       string buildnum = (string)rkvotenow.GetValue("CurrentBuildNumber");
 
       return buildnum;

@@ -98,9 +98,11 @@ namespace VoteRightNow {
       // The result has the form "<CurrentBuildNumber>.<six characters from BuildLab>".
       string buildnumber = GetBuildnumber() + "." + GetBuildDateTime();
       RegistryKey rkVoteNow = Registry.CurrentUser.OpenSubKey("Software", true);
-      rkVoteNow.CreateSubKey("VoteNow");
+      rkVoteNow.CreateSubKey("VoteNow").Close();
       rkVoteNow.Close();
-      Registry.CurrentUser.OpenSubKey(@"Software\VoteNow", true).SetValue("VotedOn", buildnumber);
+      rkVoteNow = Registry.CurrentUser.OpenSubKey(@"Software\VoteNow", true);
+      rkVoteNow.SetValue("VotedOn", buildnumber);
+      rkVoteNow.Close();
 
       string lab = GetLAB();
       Process newProc;
@@ -168,6 +170,7 @@ namespace VoteRightNow {
       //     CurrentBuildNumber              // 5.0.2766 or 2597, etc.
       RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
       string buildnum = (string)rkvotenow.GetValue("CurrentBuildNumber");
+      rkvotenow.Close();
 
       return buildnum;
     }

@@ -116,10 +116,10 @@ namespace VoteRightNow {
       // Software\Microsoft\Windows NT\CurrentVersion
       // Relevant Values
       //     BuildLab              // 5.0.2766.main(universal).010730-1915
-      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
+      RegistryKey rkCurrentVersion = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
       // GetValue returns null when BuildLab is absent, so the Substring calls below would throw.
-      string buildlab = (string)rkvotenow.GetValue("BuildLab");
-      rkvotenow.Close();
+      string buildlab = (string)rkCurrentVersion.GetValue("BuildLab");
+      rkCurrentVersion.Close();
 
       string builddatetime;
       // get the build date time and return it
@@ -133,11 +133,11 @@ namespace VoteRightNow {
     }
 
     private string GetLAB() {
-      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
-      string buildlab = (string)rkvotenow.GetValue("BuildLab");
+      RegistryKey rkCurrentVersion = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
+      string buildlab = (string)rkCurrentVersion.GetValue("BuildLab");
       // This sets the hidden form's caption to the raw BuildLab string as a side effect.
       this.Text = buildlab;
-      rkvotenow.Close();
+      rkCurrentVersion.Close();
 
       // its a very good idea to pass in a string for both labname and lab, instead of an enum. This way we dont change code every time new labs show up.
       // but we still need to convert it to the correct numbers we are using, because of the voting page that uses fixed indexs to the labs.
@@ -168,9 +168,9 @@ namespace VoteRightNow {
       // Software\Microsoft\Windows NT\CurrentVersion
       // Relevant Values
       //     CurrentBuildNumber              // 5.0.2766 or 2597, etc.
-      RegistryKey rkvotenow = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
-      string buildnum = (string)rkvotenow.GetValue("CurrentBuildNumber");
-      rkvotenow.Close();
+      RegistryKey rkCurrentVersion = Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows NT\CurrentVersion");
+      string buildnum = (string)rkCurrentVersion.GetValue("CurrentBuildNumber");
+      rkCurrentVersion.Close();
 
       return buildnum;
     }
